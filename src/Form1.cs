@@ -244,7 +244,7 @@ namespace IPS_UAT
                     if (isIPSPrint)
                         printINI = sIPSprint + "IPSPrint.ini";
                     else
-                        printINI = sIPSprint + "winreq.ini";
+                        printINI = sIPSprint + "WinReq.ini";
 
                     if (File.Exists(printINI))
                     {
@@ -283,8 +283,8 @@ namespace IPS_UAT
                         else
                             dResult = MessageBox.Show("Do you wish to append the current accounting data?", "?", MessageBoxButtons.YesNo);
 
-                        DecryptFile(sIPSprint + "Accounting.Dat", tmpDir);
-                        a = new StreamReader(tmpDir + "\\accounting.dat", Encoding.Default);
+                        DecryptFile(sIPSprint + "Accounting.dat", tmpDir);
+                        a = new StreamReader(tmpDir + "\\Accounting.dat", Encoding.Default);
                         hole = a.ReadToEnd();
                         a.Close();
                         this.WholeFile = hole.Split('\n');
@@ -413,8 +413,8 @@ namespace IPS_UAT
                             dgvOne.Rows.Add("admin", "ips");
                         }
 
-                        if (File.Exists(tmpDir + "\\accounting.dat"))
-                            File.Delete(tmpDir + "\\accounting.dat");
+                        if (File.Exists(tmpDir + "\\Accounting.dat"))
+                            File.Delete(tmpDir + "\\Accounting.dat");
                     }
                     else
                     {
@@ -885,7 +885,7 @@ namespace IPS_UAT
                             tmpDir = tmpDir + "/ips_tmp";
 
                             DecryptFile(ImportFile, tmpDir);
-                            sr = new StreamReader(tmpDir + "\\accounting.dat", Encoding.Default);
+                            sr = new StreamReader(tmpDir + "\\Accounting.dat", Encoding.Default);
                             hole = sr.ReadToEnd();
                             sr.Close();
                             this.WholeFile = hole.Split('\n');
@@ -996,8 +996,8 @@ namespace IPS_UAT
                             {
                                 dgvTwo.Rows.Add(itm.UserName, itm.Password);
                             }
-                            if (File.Exists(tmpDir + "\\accounting.dat"))
-                                File.Delete(tmpDir + "\\accounting.dat");
+                            if (File.Exists(tmpDir + "\\Accounting.dat"))
+                                File.Delete(tmpDir + "\\Accounting.dat");
                             this.Dirty = true;
                             prgBar.Value = 0;
                             prgBar.Visible = false;
@@ -1687,7 +1687,7 @@ namespace IPS_UAT
         private static Boolean LoadADSIDetails(string Query)
         {
             int number = 0;               // Number of retreived users
-            System.DirectoryServices.DirectorySearcher mSearcher = new System.DirectoryServices.DirectorySearcher("");
+            System.DirectoryServices.DirectorySearcher mSearcher = new System.DirectoryServices.DirectorySearcher(new System.DirectoryServices.DirectoryEntry());
             List<string> un = new List<string>();
             List<string> em = new List<string>();
 
