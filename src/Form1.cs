@@ -176,7 +176,7 @@ namespace IPS_UAT
                                 " -a (yes or no) Append");
                             this.Dirty = false;
                             this.Close();
-                            continue;
+                            return;
                         default:
                             continue;
                     }
@@ -188,6 +188,7 @@ namespace IPS_UAT
                 MessageBox.Show("All data must be set to use Auto mode!\r\nPlease specify -f,-i and -p");
                 this.Dirty = false;
                 this.Close();
+                return;
             }
 #endregion
 
