@@ -115,12 +115,12 @@ namespace IPS_UAT.Tests
         }
 
         // Works the main window once it waits for the user.
-        public static void Do(Action<Form1> act)
+        public static void Do(Action<Form1> act, Func<Form1, bool> when = null)
         {
             steps.Enqueue(new Step
             {
                 What = "the main window",
-                Fits = f => f is Form1 && !Get<ProgressBar>(f, "prgBar").Visible &&
+                Fits = f => f is Form1 && !Get<ProgressBar>(f, "prgBar").Visible && (when == null || when((Form1)f)) &&
                     Application.OpenForms.Cast<Form>().All(o => o == f || o == lastDialog || !o.Visible),
                 Act = f => act((Form1)f)
             });
