@@ -120,6 +120,8 @@ namespace IPS_UAT
             }
             if (IPS_UAT.Properties.Settings.Default.PushINI)
                 cbPushINI.CheckState = CheckState.Checked;
+            else
+                cbPushINI.CheckState = CheckState.Unchecked;
 
             string Prompt = "";
             string RequesterPrompt = "";
@@ -1869,6 +1871,7 @@ namespace IPS_UAT
                 IPS_UAT.Properties.Settings.Default.PushINI = true;
             else
                 IPS_UAT.Properties.Settings.Default.PushINI = false;
+            IPS_UAT.Properties.Settings.Default.Save();
         }
 
         private void btnPWOSave_Click(object sender, EventArgs e)

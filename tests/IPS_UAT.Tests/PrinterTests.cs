@@ -46,6 +46,7 @@ namespace IPS_UAT.Tests
             try
             {
                 Run("PrinterTests.Upload", "-p", Password);
+                Run("PrinterTests.IniCheckboxKept", "-p", Password);
             }
             finally
             {
@@ -86,6 +87,16 @@ namespace IPS_UAT.Tests
             TypeAddress("127.0.0.2");
             Answer("Cannot connect to 127.0.0.2", "OK");
             Do(Close);
+        }
+
+        public static void IniCheckboxKept()
+        {
+            Answer("append the current accounting data?", "No");
+            Do(f =>
+            {
+                Assert.False(Get<CheckBox>(f, "cbPushINI").Checked);
+                Close(f);
+            });
         }
 
         [Fact]
