@@ -32,6 +32,7 @@ namespace IPS_UAT.Tests
         public void ReadCardAppendsTheSerialNumberToTheRequester()
         {
             Fresh();
+            File.Delete(Port);
             Process socat = Process.Start("socat", "pty,raw,echo=0,link=" + Port + " pty,raw,echo=0,link=" + CardEnd);
             try
             {
