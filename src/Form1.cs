@@ -596,12 +596,12 @@ namespace IPS_UAT
                                     if (clickedCell.Value != null)
                                     {
                                         sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
-                                        str.Write(",\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
+                                        str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
                                     }
                                     else
                                     {
                                         sbc = Encoding.Default.GetBytes("\r\n");
-                                        str.Write("," + Encoding.Default.GetString(sbc));
+                                        str.Write(Encoding.Default.GetString(sbc));
                                     }
                                 }
                             }

@@ -197,7 +197,7 @@ namespace IPS_UAT.Tests
         {
             Fresh();
             Run("LocalJobTests.ExportCsv", "-p", Password);
-            Assert.Equal("1,\"admin\",\"ips\",,\r\n2,\"u1\",\"p1\"\r\n3,\"\",\"\"\r\n", File.ReadAllText(Path.Combine(Home, "out.csv")));
+            Assert.Equal("1,\"admin\",\"ips\",\"FE01\"\r\n2,\"u1\",\"p1\"\r\n3,\"\",\"\"\r\n", File.ReadAllText(Path.Combine(Home, "out.csv")));
         }
 
         public static void ExportCsv()
@@ -208,6 +208,7 @@ namespace IPS_UAT.Tests
             {
                 Edit(f, "dgvTwo", 0, 0, "u1");
                 Edit(f, "dgvTwo", 0, 1, "p1");
+                Edit(f, "dgvOne", 0, 2, "FE01");
                 Click(f, "btn_Export");
             });
             Dialog("Save As", d =>
