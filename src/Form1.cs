@@ -1374,10 +1374,9 @@ namespace IPS_UAT
                     info.RedirectStandardOutput = true;
                     info.UseShellExecute = false;
                     System.Diagnostics.Process proc = System.Diagnostics.Process.Start(info);
-                    proc.WaitForExit();
-                    proc.Start();
                     System.IO.TextReader tr = proc.StandardOutput;
                     string result = tr.ReadToEnd();
+                    proc.WaitForExit();
                     if (result.Contains("Success"))
                     {
                         bRequest = true;
@@ -1406,10 +1405,9 @@ namespace IPS_UAT
                         info1.RedirectStandardOutput = true;
                         info1.UseShellExecute = false;
                         System.Diagnostics.Process proc1 = System.Diagnostics.Process.Start(info1);
-                        proc1.WaitForExit();
-                        proc1.Start();
                         System.IO.TextReader tr1 = proc1.StandardOutput;
                         string result1 = tr1.ReadToEnd();
+                        proc1.WaitForExit();
                         if (result1.Contains("Success"))
                         {
                             bPush = true;

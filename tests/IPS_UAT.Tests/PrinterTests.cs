@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Xunit;
@@ -52,6 +53,7 @@ namespace IPS_UAT.Tests
             {
                 Stop(server);
             }
+            Assert.Equal(3, server.StandardOutput.ReadToEnd().Split('\n').Count(l => l.StartsWith("Received")));
         }
 
         public static void Upload()
