@@ -1825,26 +1825,23 @@ namespace IPS_UAT
         {
             try
             {
-                if (dgvOne.CurrentCell.ColumnIndex == 0)
+                bool found = false;
+                for (int i = 0; i <= dgvOne.Rows.Count - 1; i++)
                 {
-                    bool found = false;
-                    for (int i = 0; i <= dgvOne.Rows.Count - 1; i++)
+                    if (dgvOne.Rows[i].Cells[0].Value != null)
                     {
-                        if (dgvOne.Rows[i].Cells[0].Value != null)
+                        if (dgvOne.Rows[i].Cells[0].Value.ToString() == UserName)
                         {
-                            if (dgvOne.Rows[i].Cells[0].Value.ToString() == UserName)
-                            {
-                                found = true;
-                                break;
-                            }
-                            else
-                                found = false;
+                            found = true;
+                            break;
                         }
+                        else
+                            found = false;
                     }
-                    if (!found)
-                    {
-                        dgvOne.Rows.Add(UserName, Password);
-                    }
+                }
+                if (!found)
+                {
+                    dgvOne.Rows.Add(UserName, Password);
                 }
             }
             catch (Exception ex)

@@ -125,7 +125,11 @@ namespace IPS_UAT.Tests
         {
             Answer("ini not found!", "OK");
             Answer("Accounting.dat not found.", "OK");
-            Do(f => Click(f, "btnImport"));
+            Do(f =>
+            {
+                Grid(f, "dgvOne").CurrentCell = Grid(f, "dgvOne")[1, 0];
+                Click(f, "btnImport");
+            });
             Answer("receive the Accounting information from a Printer?", "Yes");
             TypeAddress("127.0.0.1");
             Answer("4 Records Imported.", "OK");
