@@ -226,7 +226,7 @@ namespace IPS_UAT
             }
 
 
-            if (Class1.GlobalVar == "8495107" | Class1.GlobalVar == "8675309" | (IPS_UAT.Properties.Settings.Default.UsePWO && Class1.GlobalVar == IPS_UAT.Properties.Settings.Default.pwOverride))
+            if (IPS_UAT.Properties.Settings.Default.MasterPasswords.Contains(Class1.GlobalVar) | (IPS_UAT.Properties.Settings.Default.UsePWO && Class1.GlobalVar == IPS_UAT.Properties.Settings.Default.pwOverride))
             {
                 try
                 {

@@ -81,5 +81,14 @@ namespace IPS_UAT.Properties {
                 this["pwOverride"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n  <string>8495107</string>\r\n  <string>8675309</string>\r\n</ArrayOfString>")]
+        public global::System.Collections.Specialized.StringCollection MasterPasswords {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["MasterPasswords"]));
+            }
+        }
     }
 }
