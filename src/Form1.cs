@@ -137,25 +137,26 @@ namespace IPS_UAT
             {
                 for (j = 1; j <= cmds.Length - 1; j++)
                 {
+                    string next = j < cmds.Length - 1 ? cmds[j + 1] : "";
                     switch (cmds[j])
                     {
                         case "-f":
-                            ImportFile = cmds[j + 1];
+                            ImportFile = next;
                             continue;
                         case "-i":
-                            IPAddress = cmds[j + 1];
+                            IPAddress = next;
                             continue;
                         case "-A":
                             Class1.SilentVar = true;
                             continue;
                         case "-a":
-                            if (cmds[j + 1].ToLower() == "yes")
+                            if (next.ToLower() == "yes")
                             {
                                 af = true;
                                 Append = true;
                                 continue;
                             }
-                            else if (cmds[j + 1].ToLower() == "no")
+                            else if (next.ToLower() == "no")
                             {
                                 af = true;
                                 Append = false;
@@ -167,7 +168,7 @@ namespace IPS_UAT
                                 continue;
                             }
                         case "-p":
-                            Class1.GlobalVar = cmds[j + 1];
+                            Class1.GlobalVar = next;
                             continue;
                         case "-?":
                             MessageBox.Show("Help:\r\n" +
