@@ -886,10 +886,10 @@ namespace IPS_UAT
                                 }
                             }
 
-                            tmpDir = tmpDir + "/ips_tmp";
+                            string importDir = tmpDir + "/ips_tmp";
 
-                            DecryptFile(ImportFile, tmpDir);
-                            sr = new StreamReader(tmpDir + "\\Accounting.dat", Encoding.Default);
+                            DecryptFile(ImportFile, importDir);
+                            sr = new StreamReader(importDir + "\\Accounting.dat", Encoding.Default);
                             hole = sr.ReadToEnd();
                             sr.Close();
                             this.WholeFile = hole.Split('\n');
@@ -1000,8 +1000,8 @@ namespace IPS_UAT
                             {
                                 dgvTwo.Rows.Add(itm.UserName, itm.Password);
                             }
-                            if (File.Exists(tmpDir + "\\Accounting.dat"))
-                                File.Delete(tmpDir + "\\Accounting.dat");
+                            if (File.Exists(importDir + "\\Accounting.dat"))
+                                File.Delete(importDir + "\\Accounting.dat");
                             this.Dirty = true;
                             prgBar.Value = 0;
                             prgBar.Visible = false;
