@@ -1068,7 +1068,7 @@ namespace IPS_UAT
                             System.Windows.Forms.Application.DoEvents();
 
                             if (!Class1.SilentVar)
-                                MessageBox.Show((prgBar.Value - 1) + " Records Found.");
+                                MessageBox.Show(recordcount + " Records Found.");
 
                             if (Class1.SilentVar)
                                 btnSave_Click("Command Line", EventArgs.Empty);
