@@ -1706,7 +1706,8 @@ namespace IPS_UAT
                      "(objectCategory=user)(" + Query + "))";
                 }
 
-                foreach (System.DirectoryServices.SearchResult resEnt in mSearcher.FindAll()) // For looping through results
+                using (System.DirectoryServices.SearchResultCollection results = mSearcher.FindAll())
+                foreach (System.DirectoryServices.SearchResult resEnt in results) // For looping through results
                 {
                     mSearcher.SearchScope = System.DirectoryServices.SearchScope.Subtree;
                     number++;
@@ -1745,6 +1746,10 @@ namespace IPS_UAT
             {
                 MessageBox.Show(ex.Message);
                 return false;
+            }
+            finally
+            {
+                mSearcher.Dispose();
             }
         }
 
