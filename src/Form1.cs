@@ -147,7 +147,7 @@ namespace IPS_UAT
                             IPAddress = next;
                             continue;
                         case "-A":
-                            Class1.SilentVar = true;
+                            Globals.AutoMode = true;
                             continue;
                         case "-a":
                             if (next.ToLower() == "yes")
@@ -168,7 +168,7 @@ namespace IPS_UAT
                                 continue;
                             }
                         case "-p":
-                            Class1.GlobalVar = next;
+                            Globals.Password = next;
                             continue;
                         case "-?":
                             MessageBox.Show("Help:\r\n" +
@@ -186,7 +186,7 @@ namespace IPS_UAT
                 }
             }
 
-            if (Class1.SilentVar && Class1.GlobalVar == "" | IPAddress == "" | ImportFile == "")
+            if (Globals.AutoMode && Globals.Password == "" | IPAddress == "" | ImportFile == "")
             {
                 MessageBox.Show("All data must be set to use Auto mode!\r\nPlease specify -f,-i and -p");
                 this.Dirty = false;
@@ -214,20 +214,20 @@ namespace IPS_UAT
 
 
             int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Class1.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(localeID);
             this.Dirty = false;
             this.Cursor = Cursors.WaitCursor;
             this.prgBar.Visible = true;
             this.lbl.Visible = true;
 
-            if (Class1.GlobalVar == "")
+            if (Globals.Password == "")
             {
                 LoginForm login = new LoginForm();
                 login.ShowDialog();
             }
 
 
-            if (IPS_UAT.Properties.Settings.Default.MasterPasswords.Contains(Class1.GlobalVar) | (IPS_UAT.Properties.Settings.Default.UsePWO && Class1.GlobalVar == IPS_UAT.Properties.Settings.Default.pwOverride))
+            if (IPS_UAT.Properties.Settings.Default.MasterPasswords.Contains(Globals.Password) | (IPS_UAT.Properties.Settings.Default.UsePWO && Globals.Password == IPS_UAT.Properties.Settings.Default.pwOverride))
             {
                 try
                 {
@@ -275,7 +275,7 @@ namespace IPS_UAT
                     if (File.Exists(sIPSprint + "Accounting.dat"))
                     {
                         DialogResult dResult;
-                        if (Class1.SilentVar)
+                        if (Globals.AutoMode)
                             dResult = DialogResult.No;
                         else if (af)
                         {
@@ -376,7 +376,7 @@ namespace IPS_UAT
                             System.Windows.Forms.Application.DoEvents();
                             foreach (LType itm in list1)
                             {
-                                if (!Class1.UseFelica) //no id with Felica ID set
+                                if (!Globals.UseFelica) //no id with Felica ID set
                                 {
                                     dgvOne.Rows.Add(itm.UserName, itm.Password);
                                 }
@@ -478,7 +478,7 @@ namespace IPS_UAT
                                                         val = false;
                                                     DGV5.Rows.Add(DescriptionPrompt + " is required", val);
                                                     {
-                                                        Class1.UseFelica = true;
+                                                        Globals.UseFelica = true;
 
                                                         DGV4.Rows.Add("First Pulldown:", RequesterPrompt);
                                                         {
@@ -492,7 +492,7 @@ namespace IPS_UAT
                                                                     this.Dirty = false;
                                                                     this.Cursor = Cursors.Default;
 
-                                                                    if (Class1.SilentVar)
+                                                                    if (Globals.AutoMode)
                                                                         btnImport_Click("Command Line", EventArgs.Empty);
                                                                 }
                                                             }
@@ -515,8 +515,8 @@ namespace IPS_UAT
             }
             else
             {
-                if (!Class1.SilentVar)
-                    if (Class1.GlobalVar != "Cancel")
+                if (!Globals.AutoMode)
+                    if (Globals.Password != "Cancel")
                         MessageBox.Show("Bad Password");
                 this.Close();
             }
@@ -558,7 +558,7 @@ namespace IPS_UAT
         private void Export_To_CSV()
         {
             int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Class1.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(localeID);
             this.Cursor = Cursors.WaitCursor;
             DialogResult dr = SFDLG.ShowDialog();
             if (dr != DialogResult.Cancel)
@@ -582,7 +582,7 @@ namespace IPS_UAT
                             clickedCell = dgvOne.Rows[k].Cells[1];
                             if (clickedCell.Value != null)
                             {
-                                if (!Class1.UseFelica)
+                                if (!Globals.UseFelica)
                                 {
                                     sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
                                     str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
@@ -713,7 +713,7 @@ namespace IPS_UAT
             string data, textTochk, UIDMasking;
             DialogResult msgBoxResult;
 
-            if (Class1.SilentVar)
+            if (Globals.AutoMode)
                 msgBoxResult = DialogResult.No;
             else
                 msgBoxResult = MessageBox.Show("Would you like to receive the Accounting information from a Printer?",
@@ -852,7 +852,7 @@ namespace IPS_UAT
                         lbl.Visible = false;
                         System.Windows.Forms.Application.DoEvents();
 
-                        if (!Class1.SilentVar)
+                        if (!Globals.AutoMode)
                             MessageBox.Show(cnt.ToString() + " Records Imported.");
                     }
                     catch (Exception)
@@ -1008,7 +1008,7 @@ namespace IPS_UAT
                             lbl.Visible = false;
                             System.Windows.Forms.Application.DoEvents();
 
-                            if (!Class1.SilentVar)
+                            if (!Globals.AutoMode)
                                 MessageBox.Show(cnt.ToString() + " Records Imported.");
                             #endregion
                         }
@@ -1067,10 +1067,10 @@ namespace IPS_UAT
                             this.Dirty = true;
                             System.Windows.Forms.Application.DoEvents();
 
-                            if (!Class1.SilentVar)
+                            if (!Globals.AutoMode)
                                 MessageBox.Show(recordcount + " Records Found.");
 
-                            if (Class1.SilentVar)
+                            if (Globals.AutoMode)
                                 btnSave_Click("Command Line", EventArgs.Empty);
 
                             lbl.Visible = false;
@@ -1096,7 +1096,7 @@ namespace IPS_UAT
         {
             bool userIsPresent = false;
             int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Class1.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(localeID);
             StreamWriter sw;
             int[] chk = new int[6];
             this.Cursor = Cursors.WaitCursor;
@@ -1242,14 +1242,14 @@ namespace IPS_UAT
                     INIFileInterop.INIWrapper.WriteINIValue(printINI, "General", "DescriptionPrompt", clickedCell.Value.ToString());
                 }
                 else
-                if (!Class1.SilentVar)
+                if (!Globals.AutoMode)
                     MessageBox.Show("WinReq.ini file not found!\r\nDid not save pulldown names.");
 
                 if (File.Exists(tmpDir + "\\Accounting.dat"))
                     File.Delete(tmpDir + "\\Accounting.dat");
                 this.Dirty = false;
 
-                if (Class1.SilentVar)
+                if (Globals.AutoMode)
                     btnExport_Click("Command Line", EventArgs.Empty);
                 else
                     MessageBox.Show("Settings saved");
@@ -1280,7 +1280,7 @@ namespace IPS_UAT
                 string ret = SendAcct(IPAddress);
                 if (ret == "1")
                 {
-                    if (!Class1.SilentVar)
+                    if (!Globals.AutoMode)
                         MessageBox.Show("Success");
                 }
                 else
@@ -1289,7 +1289,7 @@ namespace IPS_UAT
 
                 this.Cursor = Cursors.Default;
 
-                if (Class1.SilentVar)
+                if (Globals.AutoMode)
                     this.Close();
             }
             IPAddress = "";
@@ -1476,8 +1476,8 @@ namespace IPS_UAT
 
         private void Update_Felica(bool Use_Felica)
         {
-            Class1.UseFelica = Use_Felica;
-            if (Class1.UseFelica)
+            Globals.UseFelica = Use_Felica;
+            if (Globals.UseFelica)
             {
                 if (this.DGV5.Rows.Count > 6)
                     this.DGV5.Rows[6].Cells[1].Value = true;
@@ -1508,18 +1508,18 @@ namespace IPS_UAT
         {
             try
             {
-                if (!string.IsNullOrEmpty(Class1.ComPort))
-                    IPSCardRead.Read_Card.SetPort(Class1.ComPort);
+                if (!string.IsNullOrEmpty(Globals.ComPort))
+                    IPSCardRead.Read_Card.SetPort(Globals.ComPort);
                 else
                 {
                     IPSCardRead.Read_Card.SetPort("COM5");
-                    Class1.ComPort = "COM5";
+                    Globals.ComPort = "COM5";
                 }
 
                 if (bEnable && !IPSCardRead.Read_Card.IsOpen)
                 {
                     IPSCardRead.Read_Card.FC_CallBack = new IPSCardRead.Felica_Card(getResults);
-                    IPSCardRead.Read_Card.SetPort(Class1.ComPort);
+                    IPSCardRead.Read_Card.SetPort(Globals.ComPort);
                     CardReaderStartupError = IPSCardRead.Read_Card.readerON();
                     if (!IPSCardRead.Read_Card.IsOpen)
                         this.lblReaderStatus.Text = "Off";
@@ -1665,7 +1665,7 @@ namespace IPS_UAT
         private void combSerialPorts_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (!string.IsNullOrEmpty(combSerialPorts.Text))
-                Class1.ComPort = combSerialPorts.Text;
+                Globals.ComPort = combSerialPorts.Text;
         }
 
         private void btnLDAP_Click(object sender, EventArgs e)

@@ -17,13 +17,13 @@ namespace IPS_UAT
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            Class1.GlobalVar = tbPassword.Text;
+            Globals.Password = tbPassword.Text;
             this.Close();
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            Class1.GlobalVar = "Cancel";
+            Globals.Password = "Cancel";
             this.Close();
         }
 

@@ -3,10 +3,10 @@ using System.Threading;
 
 namespace IPS_UAT
 {
-    public static class Class1
+    public static class Globals
     {
-        public static bool SilentVar = false;
-        public static string GlobalVar = "";
+        public static bool AutoMode = false;
+        public static string Password = "";
         public static bool UseFelica = false;
         public static string ComPort = "";
 
