@@ -20,26 +20,26 @@ namespace IPS_UAT
         static List<string> ImportFileList;
 
         public short intCharset = 0;
-        DataGridViewCell clickedCell;
+        DataGridViewCell cell;
         private static bool isIPSPrint = IPS_UAT.Properties.Settings.Default.isIPSPrint;
         private static bool KAWImported = false;
 
-        System.IO.StreamReader a;
-        DataGridView head;
-        char[] ca;
+        System.IO.StreamReader datReader;
+        DataGridView sectionGrid;
+        char[] promptFlags;
 
-        string sIPSprint = "";
-        string printINI = "";
+        string dataDir = "";
+        string iniFile = "";
         string tmpDir = "";
         string ImportFile = "";
         public string strFont = "";
-        string hole = "";
+        string fileText = "";
         private string IPAddress = "";
 
         private POLARZIPLIGHTLib.ZIPLight pzip = new POLARZIPLIGHTLib.ZIPLightClass();
         private string[] WholeFile;
 
-        bool af = false;
+        bool appendGiven = false;
         bool Append = false;
 
         private string CardReaderID = "";
@@ -152,19 +152,19 @@ namespace IPS_UAT
                         case "-a":
                             if (next.ToLower() == "yes")
                             {
-                                af = true;
+                                appendGiven = true;
                                 Append = true;
                                 continue;
                             }
                             else if (next.ToLower() == "no")
                             {
-                                af = true;
+                                appendGiven = true;
                                 Append = false;
                                 continue;
                             }
                             else
                             {
-                                af = false;
+                                appendGiven = false;
                                 continue;
                             }
                         case "-p":
@@ -232,11 +232,11 @@ namespace IPS_UAT
                 try
                 {
                     if (isIPSPrint)
-                        sIPSprint = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"/IPS/IPSPrint/";
+                        dataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"/IPS/IPSPrint/";
                     else
-                        sIPSprint = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"/IPS/Request/";
+                        dataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"/IPS/Request/";
 
-                    if (sIPSprint == null)
+                    if (dataDir == null)
                     {
                         this.Cursor = Cursors.Default;
                         MessageBox.Show("Path not found! ");
@@ -246,15 +246,15 @@ namespace IPS_UAT
                     tmpDir = Environment.GetEnvironmentVariable("TMP");
 
                     if (isIPSPrint)
-                        printINI = sIPSprint + "IPSPrint.ini";
+                        iniFile = dataDir + "IPSPrint.ini";
                     else
-                        printINI = sIPSprint + "WinReq.ini";
+                        iniFile = dataDir + "WinReq.ini";
 
-                    if (File.Exists(printINI))
+                    if (File.Exists(iniFile))
                     {
-                        Prompt = INIFileInterop.INIWrapper.GetINIValue(printINI, "General", "Prompt");
-                        RequesterPrompt = INIFileInterop.INIWrapper.GetINIValue(printINI, "General", "RequesterPrompt");
-                        DescriptionPrompt = INIFileInterop.INIWrapper.GetINIValue(printINI, "General", "DescriptionPrompt");
+                        Prompt = INIFileInterop.INIWrapper.GetINIValue(iniFile, "General", "Prompt");
+                        RequesterPrompt = INIFileInterop.INIWrapper.GetINIValue(iniFile, "General", "RequesterPrompt");
+                        DescriptionPrompt = INIFileInterop.INIWrapper.GetINIValue(iniFile, "General", "DescriptionPrompt");
                     }
                     else
                     {
@@ -272,12 +272,12 @@ namespace IPS_UAT
                     this.tabPage5.Text = "Advanced";
                     this.Refresh();
 
-                    if (File.Exists(sIPSprint + "Accounting.dat"))
+                    if (File.Exists(dataDir + "Accounting.dat"))
                     {
                         DialogResult dResult;
                         if (Globals.AutoMode)
                             dResult = DialogResult.No;
-                        else if (af)
+                        else if (appendGiven)
                         {
                             if (Append)
                                 dResult = DialogResult.Yes;
@@ -287,11 +287,11 @@ namespace IPS_UAT
                         else
                             dResult = MessageBox.Show("Do you wish to append the current accounting data?", "?", MessageBoxButtons.YesNo);
 
-                        DecryptFile(sIPSprint + "Accounting.dat", tmpDir);
-                        a = new StreamReader(tmpDir + "\\Accounting.dat", Encoding.Default);
-                        hole = a.ReadToEnd();
-                        a.Close();
-                        this.WholeFile = hole.Split('\n');
+                        DecryptFile(dataDir + "Accounting.dat", tmpDir);
+                        datReader = new StreamReader(tmpDir + "\\Accounting.dat", Encoding.Default);
+                        fileText = datReader.ReadToEnd();
+                        datReader.Close();
+                        this.WholeFile = fileText.Split('\n');
                         prgBar.Maximum = WholeFile.Length + 10;
 
                         //Both read from the .DAT....
@@ -303,9 +303,9 @@ namespace IPS_UAT
                         {
                             //Begin loading all names into temp List<Lists>
                             //to disable sorting should they have values imported
-                            List<LType> list1 = new List<LType>();
-                            List<LType> list2 = new List<LType>();
-                            List<LType> list3 = new List<LType>();
+                            List<ListEntry> list1 = new List<ListEntry>();
+                            List<ListEntry> list2 = new List<ListEntry>();
+                            List<ListEntry> list3 = new List<ListEntry>();
 
                             for (int i = 0; i <= WholeFile.Length - 1; i++)
                             {
@@ -315,34 +315,34 @@ namespace IPS_UAT
                                 textTochk = line.Trim();
                                 if (textTochk.Contains("MP="))
                                 {
-                                    string NewCasingIsYourNameTagString = textTochk.Substring(textTochk.Length - 6, 6);
+                                    string flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     string strNewData = textTochk.Remove(0, 3);
                                     strNewData = strNewData.Remove(strNewData.Length - 6, 6);
                                     DGV4.Rows.Add("Master Password", strNewData);
-                                    ca = NewCasingIsYourNameTagString.ToCharArray();
+                                    promptFlags = flags.ToCharArray();
                                     continue;
                                 }
 
-                                LType litem = new LType();
+                                ListEntry litem = new ListEntry();
                                 switch (textTochk)
                                 {
                                     case "[PullDownDistribution]":
-                                        head = dgvTwo;
+                                        sectionGrid = dgvTwo;
                                         lbl.Text = "Importing " + Prompt + " Fields";
                                         continue;
                                     case "[PullDownRequester]":
-                                        head = dgvOne;
+                                        sectionGrid = dgvOne;
                                         lbl.Text = "Importing " + RequesterPrompt + " Fields";
                                         continue;
                                     case "[PullDownDescription]":
-                                        head = dgvThree;
+                                        sectionGrid = dgvThree;
                                         lbl.Text = "Importing " + DescriptionPrompt + " Fields";
                                         continue;
                                 }
 
-                                if (textTochk != "" | head == DGV5)
+                                if (textTochk != "" | sectionGrid == DGV5)
                                 {
-                                    if (head == dgvOne)
+                                    if (sectionGrid == dgvOne)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -350,7 +350,7 @@ namespace IPS_UAT
                                         litem.Password = data.Trim();
                                         list1.Add(litem);
                                     }
-                                    if (head == dgvTwo)
+                                    if (sectionGrid == dgvTwo)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -358,7 +358,7 @@ namespace IPS_UAT
                                         litem.Password = data.Trim();
                                         list2.Add(litem);
                                     }
-                                    if (head == dgvThree)
+                                    if (sectionGrid == dgvThree)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -374,7 +374,7 @@ namespace IPS_UAT
                             int cnt = 0;
                             lbl.Text = "Importing " + RequesterPrompt + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list1)
+                            foreach (ListEntry itm in list1)
                             {
                                 if (!Globals.UseFelica) //no id with Felica ID set
                                 {
@@ -384,13 +384,13 @@ namespace IPS_UAT
                             }
                             lbl.Text = "Importing " + DescriptionPrompt + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list3)
+                            foreach (ListEntry itm in list3)
                             {
                                 dgvThree.Rows.Add(itm.UserName, itm.Password);
                             }
                             lbl.Text = "Importing " + Prompt + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list2)
+                            foreach (ListEntry itm in list2)
                             {
                                 dgvTwo.Rows.Add(itm.UserName, itm.Password);
                             }
@@ -407,11 +407,11 @@ namespace IPS_UAT
                                 textTochk = line.Trim();
                                 if (textTochk.Contains("MP="))
                                 {
-                                    string NewCasingIsYourNameTagString = textTochk.Substring(textTochk.Length - 6, 6);
+                                    string flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     string strNewData = textTochk.Remove(0, 3);
                                     strNewData = strNewData.Remove(strNewData.Length - 6, 6);
                                     DGV4.Rows.Add("Master Password", strNewData);
-                                    ca = NewCasingIsYourNameTagString.ToCharArray();
+                                    promptFlags = flags.ToCharArray();
                                 }
                             }
                             dgvOne.Rows.Add("admin", "ips");
@@ -428,7 +428,7 @@ namespace IPS_UAT
                         dgvThree.Rows.Add("", "");
                         dgvTwo.Rows.Add("", "");
                         string strNewData = "000000";
-                        ca = strNewData.ToCharArray();
+                        promptFlags = strNewData.ToCharArray();
                         this.Dirty = true;
                     }
 
@@ -442,37 +442,37 @@ namespace IPS_UAT
                             chk.ValueType = typeof(bool);
                             DGV5.Columns.Insert(1, chk);
                             {
-                                if (ca[2].ToString() == "1")
+                                if (promptFlags[2].ToString() == "1")
                                     val = true;
                                 else
                                     val = false;
                                 DGV5.Rows.Add(RequesterPrompt + " is a pulldown", val);
                                 {
-                                    if (ca[0].ToString() == "1")
+                                    if (promptFlags[0].ToString() == "1")
                                         val = true;
                                     else
                                         val = false;
                                     DGV5.Rows.Add(RequesterPrompt + " is required", val);
                                     {
-                                        if (ca[3].ToString() == "1")
+                                        if (promptFlags[3].ToString() == "1")
                                             val = true;
                                         else
                                             val = false;
                                         DGV5.Rows.Add(Prompt + " is a pulldown", val);
                                         {
-                                            if (ca[1].ToString() == "1")
+                                            if (promptFlags[1].ToString() == "1")
                                                 val = true;
                                             else
                                                 val = false;
                                             DGV5.Rows.Add(Prompt + " is required", val);
                                             {
-                                                if (ca[5].ToString() == "1")
+                                                if (promptFlags[5].ToString() == "1")
                                                     val = true;
                                                 else
                                                     val = false;
                                                 DGV5.Rows.Add(DescriptionPrompt + " is a pulldown", val);
                                                 {
-                                                    if (ca[4].ToString() == "1")
+                                                    if (promptFlags[4].ToString() == "1")
                                                         val = true;
                                                     else
                                                         val = false;
@@ -572,31 +572,31 @@ namespace IPS_UAT
                     str = new StreamWriter(SFDLG.FileName, false, Encoding.Default);
                     for (k = 0; k <= dgvOne.Rows.Count - 1; k++)
                     {
-                        clickedCell = dgvOne.Rows[k].Cells[0];
-                        if (clickedCell.Value != null)
+                        cell = dgvOne.Rows[k].Cells[0];
+                        if (cell.Value != null)
                         {
                             str.Write("1,");
                             byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
-                            clickedCell = dgvOne.Rows[k].Cells[1];
-                            if (clickedCell.Value != null)
+                            cell = dgvOne.Rows[k].Cells[1];
+                            if (cell.Value != null)
                             {
                                 if (!Globals.UseFelica)
                                 {
-                                    sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                    sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                     str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
                                 }
                                 else
                                 {
-                                    sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                    sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                     str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
 
-                                    clickedCell = dgvOne.Rows[k].Cells[2];
+                                    cell = dgvOne.Rows[k].Cells[2];
 
-                                    if (clickedCell.Value != null)
+                                    if (cell.Value != null)
                                     {
-                                        sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                         str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
                                     }
                                     else
@@ -617,17 +617,17 @@ namespace IPS_UAT
 
                     for (k = 0; k <= dgvTwo.Rows.Count - 1; k++)
                     {
-                        clickedCell = dgvTwo.Rows[k].Cells[0];
-                        if (clickedCell.Value != null)
+                        cell = dgvTwo.Rows[k].Cells[0];
+                        if (cell.Value != null)
                         {
                             str.Write("2,");
                             byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
-                            clickedCell = dgvTwo.Rows[k].Cells[1];
-                            if (clickedCell.Value != null)
+                            cell = dgvTwo.Rows[k].Cells[1];
+                            if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                 str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
                             }
                             else
@@ -640,17 +640,17 @@ namespace IPS_UAT
                     }
                     for (k = 0; k <= dgvThree.Rows.Count - 1; k++)
                     {
-                        clickedCell = dgvThree.Rows[k].Cells[0];
-                        if (clickedCell.Value != null)
+                        cell = dgvThree.Rows[k].Cells[0];
+                        if (cell.Value != null)
                         {
                             str.Write("3,");
                             byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
-                            clickedCell = dgvThree.Rows[k].Cells[1];
-                            if (clickedCell.Value != null)
+                            cell = dgvThree.Rows[k].Cells[1];
+                            if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                 str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
                             }
                             else
@@ -708,9 +708,9 @@ namespace IPS_UAT
             StreamReader sr;
             string result, CurrentField;
             int recordcount = 0;
-            head = null;
+            sectionGrid = null;
             KAWImported = false;
-            string data, textTochk, UIDMasking;
+            string data, textTochk, flags;
             DialogResult msgBoxResult;
 
             if (Globals.AutoMode)
@@ -750,9 +750,9 @@ namespace IPS_UAT
                 {
                     try
                     {
-                        List<LType> list1 = new List<LType>();
-                        List<LType> list2 = new List<LType>();
-                        List<LType> list3 = new List<LType>();
+                        List<ListEntry> list1 = new List<ListEntry>();
+                        List<ListEntry> list2 = new List<ListEntry>();
+                        List<ListEntry> list3 = new List<ListEntry>();
                         int cnt = 0;
                         for (int i = 0; i < ImportFileList.Count; i++)
                         {
@@ -761,40 +761,40 @@ namespace IPS_UAT
 
                             if (textTochk.Contains("MP="))
                             {
-                                UIDMasking = textTochk.Substring(textTochk.Length - 6, 6);
+                                flags = textTochk.Substring(textTochk.Length - 6, 6);
                                 data = textTochk.Remove(0, 3);
                                 data = data.Remove(data.Length - 6, 6);
-                                clickedCell = DGV4.Rows[0].Cells[1];
-                                clickedCell.Value = data;
-                                ca = UIDMasking.ToCharArray();
+                                cell = DGV4.Rows[0].Cells[1];
+                                cell.Value = data;
+                                promptFlags = flags.ToCharArray();
                                 continue;
                             }
 
-                            LType litem = new LType();
+                            ListEntry litem = new ListEntry();
                             switch (textTochk)
                             {
                                 case "[PullDownDistribution]":
-                                    head = dgvTwo;
+                                    sectionGrid = dgvTwo;
                                     lbl.Text = "Importing " + this.tabPage2.Text + " Fields";
                                     continue;
                                 case "[PullDownRequester]":
-                                    head = dgvOne;
+                                    sectionGrid = dgvOne;
                                     lbl.Text = "Importing " + this.tabPage1.Text + " Fields";
                                     continue;
                                 case "[PullDownDescription]":
-                                    head = dgvThree;
+                                    sectionGrid = dgvThree;
                                     lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                                     continue;
                                 case "[FelicaID]":
-                                    head = DGV5;
+                                    sectionGrid = DGV5;
                                     lbl.Text = "Importing Felica ID's";
                                     Update_Felica(true);
                                     continue;
                             }
 
-                            if (head == DGV5 & textTochk == "" | textTochk != "")
+                            if (sectionGrid == DGV5 & textTochk == "" | textTochk != "")
                             {
-                                if (head == dgvOne)
+                                if (sectionGrid == dgvOne)
                                 {
                                     data = ImportFileList[i + 1];
                                     i++;
@@ -804,7 +804,7 @@ namespace IPS_UAT
                                     list1.Add(litem);
                                     cnt += 1;
                                 }
-                                if (head == dgvTwo)
+                                if (sectionGrid == dgvTwo)
                                 {
                                     data = ImportFileList[i + 1];
                                     i++;
@@ -814,7 +814,7 @@ namespace IPS_UAT
                                     list2.Add(litem);
                                     cnt += 1;
                                 }
-                                if (head == dgvThree)
+                                if (sectionGrid == dgvThree)
                                 {
                                     data = ImportFileList[i + 1];
                                     i++;
@@ -830,19 +830,19 @@ namespace IPS_UAT
 
                         lbl.Text = "Importing " + this.tabPage1.Text + " Fields";
                         System.Windows.Forms.Application.DoEvents();
-                        foreach (LType itm in list1)
+                        foreach (ListEntry itm in list1)
                         {
                             addRows(itm.UserName, itm.Password);
                         }
                         lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                         System.Windows.Forms.Application.DoEvents();
-                        foreach (LType itm in list3)
+                        foreach (ListEntry itm in list3)
                         {
                             dgvThree.Rows.Add(itm.UserName, itm.Password);
                         }
                         lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                         System.Windows.Forms.Application.DoEvents();
-                        foreach (LType itm in list2)
+                        foreach (ListEntry itm in list2)
                         {
                             dgvTwo.Rows.Add(itm.UserName, itm.Password);
                         }
@@ -890,15 +890,15 @@ namespace IPS_UAT
 
                             DecryptFile(ImportFile, importDir);
                             sr = new StreamReader(importDir + "\\Accounting.dat", Encoding.Default);
-                            hole = sr.ReadToEnd();
+                            fileText = sr.ReadToEnd();
                             sr.Close();
-                            this.WholeFile = hole.Split('\n');
+                            this.WholeFile = fileText.Split('\n');
                             prgBar.Maximum = WholeFile.Length + 10;
                             //Begin loading all names into temp List<Lists>
                             //to disable sorting should they have values imported
-                            List<LType> list1 = new List<LType>();
-                            List<LType> list2 = new List<LType>();
-                            List<LType> list3 = new List<LType>();
+                            List<ListEntry> list1 = new List<ListEntry>();
+                            List<ListEntry> list2 = new List<ListEntry>();
+                            List<ListEntry> list3 = new List<ListEntry>();
                             List<String> feclist = new List<String>();
                             int cnt = 0;
                             for (int i = 0; i <= WholeFile.Length - 1; i++)
@@ -909,40 +909,40 @@ namespace IPS_UAT
 
                                 if (textTochk.Contains("MP="))
                                 {
-                                    UIDMasking = textTochk.Substring(textTochk.Length - 6, 6);
+                                    flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     data = textTochk.Remove(0, 3);
                                     data = data.Remove(data.Length - 6, 6);
-                                    clickedCell = DGV4.Rows[0].Cells[1];
-                                    clickedCell.Value = data;
-                                    ca = UIDMasking.ToCharArray();
+                                    cell = DGV4.Rows[0].Cells[1];
+                                    cell.Value = data;
+                                    promptFlags = flags.ToCharArray();
                                     continue;
                                 }
 
-                                LType litem = new LType();
+                                ListEntry litem = new ListEntry();
                                 switch (textTochk)
                                 {
                                     case "[PullDownDistribution]":
-                                        head = dgvTwo;
+                                        sectionGrid = dgvTwo;
                                         lbl.Text = "Importing " + this.tabPage2.Text + " Fields";
                                         continue;
                                     case "[PullDownRequester]":
-                                        head = dgvOne;
+                                        sectionGrid = dgvOne;
                                         lbl.Text = "Importing " + this.tabPage1.Text + " Fields";
                                         continue;
                                     case "[PullDownDescription]":
-                                        head = dgvThree;
+                                        sectionGrid = dgvThree;
                                         lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                                         continue;
                                     case "[FelicaID]":
-                                        head = DGV5;
+                                        sectionGrid = DGV5;
                                         lbl.Text = "Importing Felica ID's";
                                         Update_Felica(true);
                                         continue;
                                 }
 
-                                if (head == DGV5 & textTochk == "" | textTochk != "")
+                                if (sectionGrid == DGV5 & textTochk == "" | textTochk != "")
                                 {
-                                    if (head == dgvOne)
+                                    if (sectionGrid == dgvOne)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -952,7 +952,7 @@ namespace IPS_UAT
                                         list1.Add(litem);
                                         cnt += 1;
                                     }
-                                    if (head == dgvTwo)
+                                    if (sectionGrid == dgvTwo)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -962,7 +962,7 @@ namespace IPS_UAT
                                         list2.Add(litem);
                                         cnt += 1;
                                     }
-                                    if (head == dgvThree)
+                                    if (sectionGrid == dgvThree)
                                     {
                                         data = WholeFile[i + 1];
                                         i++;
@@ -972,7 +972,7 @@ namespace IPS_UAT
                                         list3.Add(litem);
                                         cnt += 1;
                                     }
-                                    if (head == DGV5)
+                                    if (sectionGrid == DGV5)
                                     {
                                         feclist.Add(textTochk.Trim());
                                     }
@@ -983,20 +983,20 @@ namespace IPS_UAT
                             int cntlwr = 0;
                             lbl.Text = "Importing " + this.tabPage1.Text + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list1)
+                            foreach (ListEntry itm in list1)
                             {
                                 addRows(itm.UserName, itm.Password);
                                 cntlwr += 1;
                             }
                             lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list3)
+                            foreach (ListEntry itm in list3)
                             {
                                 dgvThree.Rows.Add(itm.UserName, itm.Password);
                             }
                             lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                             System.Windows.Forms.Application.DoEvents();
-                            foreach (LType itm in list2)
+                            foreach (ListEntry itm in list2)
                             {
                                 dgvTwo.Rows.Add(itm.UserName, itm.Password);
                             }
@@ -1015,9 +1015,9 @@ namespace IPS_UAT
                         else
                         {
                             sr = new StreamReader(ImportFile);
-                            hole = sr.ReadToEnd();
+                            fileText = sr.ReadToEnd();
                             sr.Close();
-                            this.WholeFile = hole.Split('\n');
+                            this.WholeFile = fileText.Split('\n');
                             prgBar.Maximum = WholeFile.Length + 1;
 
                             //Begin loading all names into temp List<Lists>
@@ -1102,35 +1102,35 @@ namespace IPS_UAT
             this.Cursor = Cursors.WaitCursor;
             try
             {
-                clickedCell = DGV5.Rows[1].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[1].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[0] = 1;
                 else
                     chk[0] = 0;
 
-                clickedCell = DGV5.Rows[3].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[3].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[1] = 1;
                 else
                     chk[1] = 0;
 
-                clickedCell = DGV5.Rows[0].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[0].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[2] = 1;
                 else
                     chk[2] = 0;
-                clickedCell = DGV5.Rows[2].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[2].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[3] = 1;
                 else
                     chk[3] = 0;
-                clickedCell = DGV5.Rows[5].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[5].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[4] = 1;
                 else
                     chk[4] = 0;
-                clickedCell = DGV5.Rows[4].Cells[1];
-                if (clickedCell.FormattedValue.ToString().ToLower() == "true")
+                cell = DGV5.Rows[4].Cells[1];
+                if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[5] = 1;
                 else
                     chk[5] = 0;
@@ -1139,25 +1139,25 @@ namespace IPS_UAT
                     File.Delete(tmpDir + "\\Accounting.dat");
                 sw = new StreamWriter(tmpDir + "\\Accounting.dat", false, Encoding.Default);
 
-                clickedCell = DGV4.Rows[0].Cells[1];
-                sw.WriteLine("MP=" + clickedCell.Value + chk[0].ToString() + chk[1].ToString() + chk[2].ToString() + chk[3].ToString() + chk[4].ToString() + chk[5].ToString());
+                cell = DGV4.Rows[0].Cells[1];
+                sw.WriteLine("MP=" + cell.Value + chk[0].ToString() + chk[1].ToString() + chk[2].ToString() + chk[3].ToString() + chk[4].ToString() + chk[5].ToString());
                 sw.WriteLine();
                 sw.WriteLine("[PullDownDistribution]");
                 for (int k = 0; k <= dgvTwo.Rows.Count - 1; k++)
                 {
-                    clickedCell = dgvTwo.Rows[k].Cells[0];
-                    if (clickedCell.Value != null)
+                    cell = dgvTwo.Rows[k].Cells[0];
+                    if (cell.Value != null)
                     {
-                        string entry = clickedCell.Value.ToString().Trim();
+                        string entry = cell.Value.ToString().Trim();
                         if (entry != "")
                         {
                             byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             sw.WriteLine(Encoding.Default.GetString(sbc));
-                            clickedCell = dgvTwo.Rows[k].Cells[1];
-                            if (clickedCell.Value != null)
+                            cell = dgvTwo.Rows[k].Cells[1];
+                            if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                                 sw.WriteLine(Encoding.Default.GetString(sbc));
                             }
                             else
@@ -1172,20 +1172,20 @@ namespace IPS_UAT
                 sw.WriteLine("[PullDownRequester]");
                 for (int k = 0; k <= dgvOne.Rows.Count - 1; k++)
                 {
-                    clickedCell = dgvOne.Rows[k].Cells[0];
-                    if (clickedCell.Value != null)
+                    cell = dgvOne.Rows[k].Cells[0];
+                    if (cell.Value != null)
                     {
-                        if (clickedCell.Value.ToString().ToLower() == "admin")
+                        if (cell.Value.ToString().ToLower() == "admin")
                         {
                             userIsPresent = true;
                         }
                         byte[] sbc;
-                        sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                         sw.WriteLine(Encoding.Default.GetString(sbc));
-                        clickedCell = dgvOne.Rows[k].Cells[1];
-                        if (clickedCell.Value != null)
+                        cell = dgvOne.Rows[k].Cells[1];
+                        if (cell.Value != null)
                         {
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             sw.WriteLine(Encoding.Default.GetString(sbc));
                         }
                         else
@@ -1203,16 +1203,16 @@ namespace IPS_UAT
                 sw.WriteLine("[PullDownDescription]");
                 for (int k = 0; k <= dgvThree.Rows.Count - 1; k++)
                 {
-                    clickedCell = dgvThree.Rows[k].Cells[0];
-                    if (clickedCell.Value != null)
+                    cell = dgvThree.Rows[k].Cells[0];
+                    if (cell.Value != null)
                     {
                         byte[] sbc;
-                        sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                         sw.WriteLine(Encoding.Default.GetString(sbc));
-                        clickedCell = dgvThree.Rows[k].Cells[1];
-                        if (clickedCell.Value != null)
+                        cell = dgvThree.Rows[k].Cells[1];
+                        if (cell.Value != null)
                         {
-                            sbc = Encoding.Default.GetBytes(clickedCell.Value.ToString().Trim());
+                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
                             sw.WriteLine(Encoding.Default.GetString(sbc));
                         }
                         else
@@ -1223,23 +1223,23 @@ namespace IPS_UAT
                 }
                 sw.Close();
 
-                EncryptFile(tmpDir, (sIPSprint + "Accounting.dat"));
+                EncryptFile(tmpDir, (dataDir + "Accounting.dat"));
 
-                if (File.Exists(printINI))
+                if (File.Exists(iniFile))
                 {
-                    clickedCell = DGV4.Rows[2].Cells[1];
-                    if (clickedCell.Value == null)
-                        clickedCell.Value = "";
+                    cell = DGV4.Rows[2].Cells[1];
+                    if (cell.Value == null)
+                        cell.Value = "";
 
-                    INIFileInterop.INIWrapper.WriteINIValue(printINI, "General", "Prompt", clickedCell.Value.ToString());
-                    clickedCell = DGV4.Rows[1].Cells[1];
-                    if (clickedCell.Value == null)
-                        clickedCell.Value = "";
-                    INIFileInterop.INIWrapper.WriteINIValue(printINI, "General", "RequesterPrompt", clickedCell.Value.ToString());
-                    clickedCell = DGV4.Rows[3].Cells[1];
-                    if (clickedCell.Value == null)
-                        clickedCell.Value = "";
-                    INIFileInterop.INIWrapper.WriteINIValue(printINI, "General", "DescriptionPrompt", clickedCell.Value.ToString());
+                    INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "Prompt", cell.Value.ToString());
+                    cell = DGV4.Rows[1].Cells[1];
+                    if (cell.Value == null)
+                        cell.Value = "";
+                    INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "RequesterPrompt", cell.Value.ToString());
+                    cell = DGV4.Rows[3].Cells[1];
+                    if (cell.Value == null)
+                        cell.Value = "";
+                    INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "DescriptionPrompt", cell.Value.ToString());
                 }
                 else
                 if (!Globals.AutoMode)
@@ -1500,8 +1500,8 @@ namespace IPS_UAT
         {
             if (e.KeyValue == 46) //delete key
             {
-                clickedCell = this.dgvOne.CurrentCell;
-                clickedCell.Value = "";
+                cell = this.dgvOne.CurrentCell;
+                cell.Value = "";
             }
         }
         public void InitCardReader(bool bEnable)
@@ -2837,7 +2837,7 @@ namespace IPS_UAT
             }
         }
 
-        private class LType
+        private class ListEntry
         {
             public string UserName;
             public string Password;
