@@ -58,9 +58,9 @@ namespace IPS_UAT
         TabPage tabPage3;
         DataGridView dgvThree;
         TabPage tabPage4;
-        DataGridView DGV5;
+        DataGridView dgvPromptSetup;
         TabPage tabPage5;
-        DataGridView DGV4;
+        DataGridView dgvAdvanced;
         OpenFileDialog DLG;
         DataGridViewTextBoxColumn Column1;
         DataGridViewTextBoxColumn Column2;
@@ -318,7 +318,7 @@ namespace IPS_UAT
                                     string flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     string strNewData = textTochk.Remove(0, 3);
                                     strNewData = strNewData.Remove(strNewData.Length - 6, 6);
-                                    DGV4.Rows.Add("Master Password", strNewData);
+                                    dgvAdvanced.Rows.Add("Master Password", strNewData);
                                     promptFlags = flags.ToCharArray();
                                     continue;
                                 }
@@ -340,7 +340,7 @@ namespace IPS_UAT
                                         continue;
                                 }
 
-                                if (textTochk != "" | sectionGrid == DGV5)
+                                if (textTochk != "" | sectionGrid == dgvPromptSetup)
                                 {
                                     if (sectionGrid == dgvOne)
                                     {
@@ -410,7 +410,7 @@ namespace IPS_UAT
                                     string flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     string strNewData = textTochk.Remove(0, 3);
                                     strNewData = strNewData.Remove(strNewData.Length - 6, 6);
-                                    DGV4.Rows.Add("Master Password", strNewData);
+                                    dgvAdvanced.Rows.Add("Master Password", strNewData);
                                     promptFlags = flags.ToCharArray();
                                 }
                             }
@@ -423,7 +423,7 @@ namespace IPS_UAT
                     else
                     {
                         MessageBox.Show("Accounting.dat not found. Using default settings.");
-                        DGV4.Rows.Add("Master Password", "ips");
+                        dgvAdvanced.Rows.Add("Master Password", "ips");
                         dgvOne.Rows.Add("admin", "ips");
                         dgvThree.Rows.Add("", "");
                         dgvTwo.Rows.Add("", "");
@@ -440,51 +440,51 @@ namespace IPS_UAT
 
                             chk = new DataGridViewCheckBoxColumn();
                             chk.ValueType = typeof(bool);
-                            DGV5.Columns.Insert(1, chk);
+                            dgvPromptSetup.Columns.Insert(1, chk);
                             {
                                 if (promptFlags[2].ToString() == "1")
                                     val = true;
                                 else
                                     val = false;
-                                DGV5.Rows.Add(RequesterPrompt + " is a pulldown", val);
+                                dgvPromptSetup.Rows.Add(RequesterPrompt + " is a pulldown", val);
                                 {
                                     if (promptFlags[0].ToString() == "1")
                                         val = true;
                                     else
                                         val = false;
-                                    DGV5.Rows.Add(RequesterPrompt + " is required", val);
+                                    dgvPromptSetup.Rows.Add(RequesterPrompt + " is required", val);
                                     {
                                         if (promptFlags[3].ToString() == "1")
                                             val = true;
                                         else
                                             val = false;
-                                        DGV5.Rows.Add(Prompt + " is a pulldown", val);
+                                        dgvPromptSetup.Rows.Add(Prompt + " is a pulldown", val);
                                         {
                                             if (promptFlags[1].ToString() == "1")
                                                 val = true;
                                             else
                                                 val = false;
-                                            DGV5.Rows.Add(Prompt + " is required", val);
+                                            dgvPromptSetup.Rows.Add(Prompt + " is required", val);
                                             {
                                                 if (promptFlags[5].ToString() == "1")
                                                     val = true;
                                                 else
                                                     val = false;
-                                                DGV5.Rows.Add(DescriptionPrompt + " is a pulldown", val);
+                                                dgvPromptSetup.Rows.Add(DescriptionPrompt + " is a pulldown", val);
                                                 {
                                                     if (promptFlags[4].ToString() == "1")
                                                         val = true;
                                                     else
                                                         val = false;
-                                                    DGV5.Rows.Add(DescriptionPrompt + " is required", val);
+                                                    dgvPromptSetup.Rows.Add(DescriptionPrompt + " is required", val);
                                                     {
                                                         Globals.UseFelica = true;
 
-                                                        DGV4.Rows.Add("First Pulldown:", RequesterPrompt);
+                                                        dgvAdvanced.Rows.Add("First Pulldown:", RequesterPrompt);
                                                         {
-                                                            DGV4.Rows.Add("Second Pulldown:", Prompt);
+                                                            dgvAdvanced.Rows.Add("Second Pulldown:", Prompt);
                                                             {
-                                                                DGV4.Rows.Add("Third Pulldown:", DescriptionPrompt);
+                                                                dgvAdvanced.Rows.Add("Third Pulldown:", DescriptionPrompt);
                                                                 {
                                                                     prgBar.Value = 0;
                                                                     prgBar.Visible = false;
@@ -764,7 +764,7 @@ namespace IPS_UAT
                                 flags = textTochk.Substring(textTochk.Length - 6, 6);
                                 data = textTochk.Remove(0, 3);
                                 data = data.Remove(data.Length - 6, 6);
-                                cell = DGV4.Rows[0].Cells[1];
+                                cell = dgvAdvanced.Rows[0].Cells[1];
                                 cell.Value = data;
                                 promptFlags = flags.ToCharArray();
                                 continue;
@@ -786,13 +786,13 @@ namespace IPS_UAT
                                     lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                                     continue;
                                 case "[FelicaID]":
-                                    sectionGrid = DGV5;
+                                    sectionGrid = dgvPromptSetup;
                                     lbl.Text = "Importing Felica ID's";
                                     Update_Felica(true);
                                     continue;
                             }
 
-                            if (sectionGrid == DGV5 & textTochk == "" | textTochk != "")
+                            if (sectionGrid == dgvPromptSetup & textTochk == "" | textTochk != "")
                             {
                                 if (sectionGrid == dgvOne)
                                 {
@@ -912,7 +912,7 @@ namespace IPS_UAT
                                     flags = textTochk.Substring(textTochk.Length - 6, 6);
                                     data = textTochk.Remove(0, 3);
                                     data = data.Remove(data.Length - 6, 6);
-                                    cell = DGV4.Rows[0].Cells[1];
+                                    cell = dgvAdvanced.Rows[0].Cells[1];
                                     cell.Value = data;
                                     promptFlags = flags.ToCharArray();
                                     continue;
@@ -934,13 +934,13 @@ namespace IPS_UAT
                                         lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                                         continue;
                                     case "[FelicaID]":
-                                        sectionGrid = DGV5;
+                                        sectionGrid = dgvPromptSetup;
                                         lbl.Text = "Importing Felica ID's";
                                         Update_Felica(true);
                                         continue;
                                 }
 
-                                if (sectionGrid == DGV5 & textTochk == "" | textTochk != "")
+                                if (sectionGrid == dgvPromptSetup & textTochk == "" | textTochk != "")
                                 {
                                     if (sectionGrid == dgvOne)
                                     {
@@ -972,7 +972,7 @@ namespace IPS_UAT
                                         list3.Add(litem);
                                         cnt += 1;
                                     }
-                                    if (sectionGrid == DGV5)
+                                    if (sectionGrid == dgvPromptSetup)
                                     {
                                         feclist.Add(textTochk.Trim());
                                     }
@@ -1102,34 +1102,34 @@ namespace IPS_UAT
             this.Cursor = Cursors.WaitCursor;
             try
             {
-                cell = DGV5.Rows[1].Cells[1];
+                cell = dgvPromptSetup.Rows[1].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[0] = 1;
                 else
                     chk[0] = 0;
 
-                cell = DGV5.Rows[3].Cells[1];
+                cell = dgvPromptSetup.Rows[3].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[1] = 1;
                 else
                     chk[1] = 0;
 
-                cell = DGV5.Rows[0].Cells[1];
+                cell = dgvPromptSetup.Rows[0].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[2] = 1;
                 else
                     chk[2] = 0;
-                cell = DGV5.Rows[2].Cells[1];
+                cell = dgvPromptSetup.Rows[2].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[3] = 1;
                 else
                     chk[3] = 0;
-                cell = DGV5.Rows[5].Cells[1];
+                cell = dgvPromptSetup.Rows[5].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[4] = 1;
                 else
                     chk[4] = 0;
-                cell = DGV5.Rows[4].Cells[1];
+                cell = dgvPromptSetup.Rows[4].Cells[1];
                 if (cell.FormattedValue.ToString().ToLower() == "true")
                     chk[5] = 1;
                 else
@@ -1139,7 +1139,7 @@ namespace IPS_UAT
                     File.Delete(tmpDir + "\\Accounting.dat");
                 sw = new StreamWriter(tmpDir + "\\Accounting.dat", false, Encoding.Default);
 
-                cell = DGV4.Rows[0].Cells[1];
+                cell = dgvAdvanced.Rows[0].Cells[1];
                 sw.WriteLine("MP=" + cell.Value + chk[0].ToString() + chk[1].ToString() + chk[2].ToString() + chk[3].ToString() + chk[4].ToString() + chk[5].ToString());
                 sw.WriteLine();
                 sw.WriteLine("[PullDownDistribution]");
@@ -1227,16 +1227,16 @@ namespace IPS_UAT
 
                 if (File.Exists(iniFile))
                 {
-                    cell = DGV4.Rows[2].Cells[1];
+                    cell = dgvAdvanced.Rows[2].Cells[1];
                     if (cell.Value == null)
                         cell.Value = "";
 
                     INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "Prompt", cell.Value.ToString());
-                    cell = DGV4.Rows[1].Cells[1];
+                    cell = dgvAdvanced.Rows[1].Cells[1];
                     if (cell.Value == null)
                         cell.Value = "";
                     INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "RequesterPrompt", cell.Value.ToString());
-                    cell = DGV4.Rows[3].Cells[1];
+                    cell = dgvAdvanced.Rows[3].Cells[1];
                     if (cell.Value == null)
                         cell.Value = "";
                     INIFileInterop.INIWrapper.WriteINIValue(iniFile, "General", "DescriptionPrompt", cell.Value.ToString());
@@ -1458,7 +1458,7 @@ namespace IPS_UAT
             this.Dirty = true;
         }
 
-        private void DGV5_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        private void dgvPromptSetup_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             if ((e.ColumnIndex == 1 & e.RowIndex == 6))
             {
@@ -1469,7 +1469,7 @@ namespace IPS_UAT
             this.Dirty = true;
         }
 
-        private void DGV4_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        private void dgvAdvanced_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             this.Dirty = true;
         }
@@ -1479,19 +1479,19 @@ namespace IPS_UAT
             Globals.UseFelica = Use_Felica;
             if (Globals.UseFelica)
             {
-                if (this.DGV5.Rows.Count > 6)
-                    this.DGV5.Rows[6].Cells[1].Value = true;
+                if (this.dgvPromptSetup.Rows.Count > 6)
+                    this.dgvPromptSetup.Rows[6].Cells[1].Value = true;
                 this.dgvOne.Columns[2].Visible = true;
             }
             else
             {
                 this.dgvOne.Columns[2].Visible = false;
-                if (this.DGV5.Rows.Count > 6)
-                    this.DGV5.Rows[6].Cells[1].Value = false;
+                if (this.dgvPromptSetup.Rows.Count > 6)
+                    this.dgvPromptSetup.Rows[6].Cells[1].Value = false;
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btn_Export_Click(object sender, EventArgs e)
         {
             Export_To_CSV();
         }
@@ -1554,12 +1554,12 @@ namespace IPS_UAT
             }
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void btnReaderOn_Click(object sender, EventArgs e)
         {
             InitCardReader(true);
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void btnReaderOff_Click(object sender, EventArgs e)
         {
             InitCardReader(false);
         }
@@ -1937,10 +1937,10 @@ namespace IPS_UAT
             this.Column3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.tabPage4 = new System.Windows.Forms.TabPage();
-            this.DGV5 = new System.Windows.Forms.DataGridView();
+            this.dgvPromptSetup = new System.Windows.Forms.DataGridView();
             this.one = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.tabPage5 = new System.Windows.Forms.TabPage();
-            this.DGV4 = new System.Windows.Forms.DataGridView();
+            this.dgvAdvanced = new System.Windows.Forms.DataGridView();
             this.Data = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Value = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.tabOptions = new System.Windows.Forms.TabPage();
@@ -1980,9 +1980,9 @@ namespace IPS_UAT
             this.tabPage3.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgvThree)).BeginInit();
             this.tabPage4.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.DGV5)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvPromptSetup)).BeginInit();
             this.tabPage5.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.DGV4)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvAdvanced)).BeginInit();
             this.tabOptions.SuspendLayout();
             this.gbPushINI.SuspendLayout();
             this.gbAPPMode.SuspendLayout();
@@ -2211,7 +2211,7 @@ namespace IPS_UAT
             // tabPage4
             // 
             this.tabPage4.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
-            this.tabPage4.Controls.Add(this.DGV5);
+            this.tabPage4.Controls.Add(this.dgvPromptSetup);
             this.tabPage4.Location = new System.Drawing.Point(4, 22);
             this.tabPage4.Name = "tabPage4";
             this.tabPage4.Padding = new System.Windows.Forms.Padding(3);
@@ -2220,22 +2220,22 @@ namespace IPS_UAT
             this.tabPage4.Text = "Prompt Setup";
             this.tabPage4.UseVisualStyleBackColor = true;
             // 
-            // DGV5
+            // dgvPromptSetup
             // 
-            this.DGV5.AllowUserToAddRows = false;
-            this.DGV5.AllowUserToDeleteRows = false;
-            this.DGV5.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+            this.dgvPromptSetup.AllowUserToAddRows = false;
+            this.dgvPromptSetup.AllowUserToDeleteRows = false;
+            this.dgvPromptSetup.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
             | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)
             | System.Windows.Forms.AnchorStyles.Left)));
-            this.DGV5.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.DGV5.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.dgvPromptSetup.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dgvPromptSetup.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.one});
-            this.DGV5.Location = new System.Drawing.Point(6, 6);
-            this.DGV5.Name = "DGV5";
-            this.DGV5.Size = new System.Drawing.Size(758, 448);
-            this.DGV5.TabIndex = 0;
-            this.DGV5.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.DGV5_CellValueChanged);
+            this.dgvPromptSetup.Location = new System.Drawing.Point(6, 6);
+            this.dgvPromptSetup.Name = "dgvPromptSetup";
+            this.dgvPromptSetup.Size = new System.Drawing.Size(758, 448);
+            this.dgvPromptSetup.TabIndex = 0;
+            this.dgvPromptSetup.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvPromptSetup_CellValueChanged);
             // 
             // one
             // 
@@ -2247,7 +2247,7 @@ namespace IPS_UAT
             // tabPage5
             // 
             this.tabPage5.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
-            this.tabPage5.Controls.Add(this.DGV4);
+            this.tabPage5.Controls.Add(this.dgvAdvanced);
             this.tabPage5.Location = new System.Drawing.Point(4, 22);
             this.tabPage5.Name = "tabPage5";
             this.tabPage5.Padding = new System.Windows.Forms.Padding(3);
@@ -2256,23 +2256,23 @@ namespace IPS_UAT
             this.tabPage5.Text = "Advanced";
             this.tabPage5.UseVisualStyleBackColor = true;
             // 
-            // DGV4
+            // dgvAdvanced
             // 
-            this.DGV4.AllowUserToAddRows = false;
-            this.DGV4.AllowUserToDeleteRows = false;
-            this.DGV4.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+            this.dgvAdvanced.AllowUserToAddRows = false;
+            this.dgvAdvanced.AllowUserToDeleteRows = false;
+            this.dgvAdvanced.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
             | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)
             | System.Windows.Forms.AnchorStyles.Left)));
-            this.DGV4.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.DGV4.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.dgvAdvanced.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dgvAdvanced.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Data,
             this.Value});
-            this.DGV4.Location = new System.Drawing.Point(6, 6);
-            this.DGV4.Name = "DGV4";
-            this.DGV4.Size = new System.Drawing.Size(758, 448);
-            this.DGV4.TabIndex = 0;
-            this.DGV4.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.DGV4_CellValueChanged);
+            this.dgvAdvanced.Location = new System.Drawing.Point(6, 6);
+            this.dgvAdvanced.Name = "dgvAdvanced";
+            this.dgvAdvanced.Size = new System.Drawing.Size(758, 448);
+            this.dgvAdvanced.TabIndex = 0;
+            this.dgvAdvanced.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvAdvanced_CellValueChanged);
             // 
             // Data
             // 
@@ -2487,7 +2487,7 @@ namespace IPS_UAT
             this.btn_Export.TabIndex = 3;
             this.toolTip1.SetToolTip(this.btn_Export, "Export to file");
             this.btn_Export.UseVisualStyleBackColor = true;
-            this.btn_Export.Click += new System.EventHandler(this.button1_Click);
+            this.btn_Export.Click += new System.EventHandler(this.btn_Export_Click);
             // 
             // btnReaderOn
             // 
@@ -2499,7 +2499,7 @@ namespace IPS_UAT
             this.btnReaderOn.Text = "Read Card";
             this.btnReaderOn.UseVisualStyleBackColor = true;
             this.btnReaderOn.Visible = false;
-            this.btnReaderOn.Click += new System.EventHandler(this.button1_Click_1);
+            this.btnReaderOn.Click += new System.EventHandler(this.btnReaderOn_Click);
             // 
             // btnReaderOff
             // 
@@ -2511,7 +2511,7 @@ namespace IPS_UAT
             this.btnReaderOff.Text = "Stop Read";
             this.btnReaderOff.UseVisualStyleBackColor = true;
             this.btnReaderOff.Visible = false;
-            this.btnReaderOff.Click += new System.EventHandler(this.button2_Click);
+            this.btnReaderOff.Click += new System.EventHandler(this.btnReaderOff_Click);
             // 
             // lblReaderStatus
             // 
@@ -2613,9 +2613,9 @@ namespace IPS_UAT
             this.tabPage3.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dgvThree)).EndInit();
             this.tabPage4.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.DGV5)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvPromptSetup)).EndInit();
             this.tabPage5.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.DGV4)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvAdvanced)).EndInit();
             this.tabOptions.ResumeLayout(false);
             this.gbPushINI.ResumeLayout(false);
             this.gbAPPMode.ResumeLayout(false);

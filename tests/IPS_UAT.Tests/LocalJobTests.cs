@@ -25,8 +25,8 @@ namespace IPS_UAT.Tests
             Do(f =>
             {
                 Assert.Equal(new[] { "admin|ips" }, Rows(f, "dgvOne"));
-                Assert.Equal(new[] { "Master Password|ips", "First Pulldown:|Requester", "Second Pulldown:|User Name", "Third Pulldown:|Description" }, Rows(f, "DGV4"));
-                Assert.Equal(6, Rows(f, "DGV5").Length);
+                Assert.Equal(new[] { "Master Password|ips", "First Pulldown:|Requester", "Second Pulldown:|User Name", "Third Pulldown:|Description" }, Rows(f, "dgvAdvanced"));
+                Assert.Equal(6, Rows(f, "dgvPromptSetup").Length);
                 Click(f, "btnSave");
             });
             Answer("WinReq.ini file not found!", "OK");
@@ -101,11 +101,11 @@ namespace IPS_UAT.Tests
                 Edit(f, "dgvTwo", 0, 0, "u1");
                 Edit(f, "dgvTwo", 0, 1, "p1");
                 Edit(f, "dgvThree", 0, 0, "d1");
-                Edit(f, "DGV4", 0, 1, "master");
-                Edit(f, "DGV4", 1, 1, "Person");
-                Edit(f, "DGV4", 2, 1, "Account");
-                Edit(f, "DGV4", 3, 1, "Job");
-                Edit(f, "DGV5", 0, 1, true);
+                Edit(f, "dgvAdvanced", 0, 1, "master");
+                Edit(f, "dgvAdvanced", 1, 1, "Person");
+                Edit(f, "dgvAdvanced", 2, 1, "Account");
+                Edit(f, "dgvAdvanced", 3, 1, "Job");
+                Edit(f, "dgvPromptSetup", 0, 1, true);
                 Click(f, "btnSave");
             });
             Answer("Settings saved", "OK");
@@ -119,8 +119,8 @@ namespace IPS_UAT.Tests
                 Assert.Equal(new[] { "admin|ips", "bob|b1" }, Rows(f, "dgvOne"));
                 Assert.Equal(new[] { "u1|p1" }, Rows(f, "dgvTwo"));
                 Assert.Equal(new[] { "d1|" }, Rows(f, "dgvThree"));
-                Assert.Equal(new[] { "Master Password|master", "First Pulldown:|Person", "Second Pulldown:|Account", "Third Pulldown:|Job" }, Rows(f, "DGV4"));
-                Assert.Equal(new[] { "Person is a pulldown|True", "Person is required|False" }, Rows(f, "DGV5").Take(2));
+                Assert.Equal(new[] { "Master Password|master", "First Pulldown:|Person", "Second Pulldown:|Account", "Third Pulldown:|Job" }, Rows(f, "dgvAdvanced"));
+                Assert.Equal(new[] { "Person is a pulldown|True", "Person is required|False" }, Rows(f, "dgvPromptSetup").Take(2));
                 Close(f);
             });
         }
@@ -132,7 +132,7 @@ namespace IPS_UAT.Tests
             {
                 Assert.Equal(new[] { "admin|ips" }, Rows(f, "dgvOne"));
                 Assert.Empty(Rows(f, "dgvTwo"));
-                Assert.Equal("Master Password|master", Rows(f, "DGV4")[0]);
+                Assert.Equal("Master Password|master", Rows(f, "dgvAdvanced")[0]);
                 Close(f);
             });
         }
@@ -186,7 +186,7 @@ namespace IPS_UAT.Tests
             {
                 Assert.Equal(new[] { "admin|ips", "bob|b1" }, Rows(f, "dgvOne"));
                 Assert.Equal(new[] { "|", "u1|p1" }, Rows(f, "dgvTwo"));
-                Assert.Equal("Master Password|master", Rows(f, "DGV4")[0]);
+                Assert.Equal("Master Password|master", Rows(f, "dgvAdvanced")[0]);
                 Close(f);
             });
             Answer("Changes not saved!", "Yes");

@@ -138,7 +138,7 @@ namespace IPS_UAT.Tests
                 Assert.Equal(new[] { "admin|ips", "bob|b1" }, Rows(f, "dgvOne"));
                 Assert.Equal(new[] { "|", "u1|p1" }, Rows(f, "dgvTwo"));
                 Assert.Equal(new[] { "|", "d1|" }, Rows(f, "dgvThree"));
-                Assert.Equal("Master Password|master", Rows(f, "DGV4")[0]);
+                Assert.Equal("Master Password|master", Rows(f, "dgvAdvanced")[0]);
                 Click(f, "btnImport");
             });
             Answer("receive the Accounting information from a Printer?", "Yes");
