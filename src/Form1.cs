@@ -213,8 +213,7 @@ namespace IPS_UAT
                 radIPSRequest.Checked = true;
 
 
-            int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Globals.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(System.Globalization.CultureInfo.CurrentCulture.LCID);
             this.Dirty = false;
             this.Cursor = Cursors.WaitCursor;
             this.prgBar.Visible = true;
@@ -371,7 +370,6 @@ namespace IPS_UAT
                             }
 
                             //Begin adding to actual pulldown grids
-                            int cnt = 0;
                             lbl.Text = "Importing " + RequesterPrompt + " Fields";
                             System.Windows.Forms.Application.DoEvents();
                             foreach (ListEntry itm in list1)
@@ -380,7 +378,6 @@ namespace IPS_UAT
                                 {
                                     dgvOne.Rows.Add(itm.UserName, itm.Password);
                                 }
-                                cnt += 1;
                             }
                             lbl.Text = "Importing " + DescriptionPrompt + " Fields";
                             System.Windows.Forms.Application.DoEvents();
@@ -427,8 +424,7 @@ namespace IPS_UAT
                         dgvOne.Rows.Add("admin", "ips");
                         dgvThree.Rows.Add("", "");
                         dgvTwo.Rows.Add("", "");
-                        string strNewData = "000000";
-                        promptFlags = strNewData.ToCharArray();
+                        promptFlags = "000000".ToCharArray();
                         this.Dirty = true;
                     }
 
@@ -533,8 +529,6 @@ namespace IPS_UAT
 
             this.pzip.RecurseSubDirectories = false;
             this.pzip.Add();
-
-            return;
         }
 
         public void DecryptFile(string Inputfile, string OutputFile)
@@ -546,8 +540,6 @@ namespace IPS_UAT
             this.pzip.Password = "ZIP_PASSWORD_PLACEHOLDER";
             this.pzip.Overwrite = true;
             this.pzip.Extract();
-
-            return;
         }
 
         private void btnExit_Click(object sender, EventArgs e)
@@ -557,11 +549,9 @@ namespace IPS_UAT
 
         private void Export_To_CSV()
         {
-            int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Globals.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(System.Globalization.CultureInfo.CurrentCulture.LCID);
             this.Cursor = Cursors.WaitCursor;
-            DialogResult dr = SFDLG.ShowDialog();
-            if (dr != DialogResult.Cancel)
+            if (SFDLG.ShowDialog() != DialogResult.Cancel)
             {
                 try
                 {
@@ -576,40 +566,33 @@ namespace IPS_UAT
                         if (cell.Value != null)
                         {
                             str.Write("1,");
-                            byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
+                            str.Write("\"" + cell.Value.ToString().Trim() + "\",");
                             cell = dgvOne.Rows[k].Cells[1];
                             if (cell.Value != null)
                             {
                                 if (!Globals.UseFelica)
                                 {
-                                    sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                    str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
+                                    str.Write("\"" + cell.Value.ToString().Trim() + "\"\r\n");
                                 }
                                 else
                                 {
-                                    sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                    str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
+                                    str.Write("\"" + cell.Value.ToString().Trim() + "\",");
 
                                     cell = dgvOne.Rows[k].Cells[2];
 
                                     if (cell.Value != null)
                                     {
-                                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                        str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
+                                        str.Write("\"" + cell.Value.ToString().Trim() + "\"\r\n");
                                     }
                                     else
                                     {
-                                        sbc = Encoding.Default.GetBytes("\r\n");
-                                        str.Write(Encoding.Default.GetString(sbc));
+                                        str.Write("\r\n");
                                     }
                                 }
                             }
                             else
                             {
-                                sbc = Encoding.Default.GetBytes("\r\n");
-                                str.Write(Encoding.Default.GetString(sbc));
+                                str.Write("\r\n");
                             }
                         }
                         str.Flush();
@@ -621,19 +604,15 @@ namespace IPS_UAT
                         if (cell.Value != null)
                         {
                             str.Write("2,");
-                            byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
+                            str.Write("\"" + cell.Value.ToString().Trim() + "\",");
                             cell = dgvTwo.Rows[k].Cells[1];
                             if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
+                                str.Write("\"" + cell.Value.ToString().Trim() + "\"\r\n");
                             }
                             else
                             {
-                                sbc = Encoding.Default.GetBytes("\r\n");
-                                str.Write(Encoding.Default.GetString(sbc));
+                                str.Write("\r\n");
                             }
                         }
                         str.Flush();
@@ -644,19 +623,15 @@ namespace IPS_UAT
                         if (cell.Value != null)
                         {
                             str.Write("3,");
-                            byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            str.Write("\"" + Encoding.Default.GetString(sbc) + "\",");
+                            str.Write("\"" + cell.Value.ToString().Trim() + "\",");
                             cell = dgvThree.Rows[k].Cells[1];
                             if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                str.Write("\"" + Encoding.Default.GetString(sbc) + "\"\r\n");
+                                str.Write("\"" + cell.Value.ToString().Trim() + "\"\r\n");
                             }
                             else
                             {
-                                sbc = Encoding.Default.GetBytes("\r\n");
-                                str.Write(Encoding.Default.GetString(sbc));
+                                str.Write("\r\n");
                             }
                         }
                         str.Flush();
@@ -672,7 +647,6 @@ namespace IPS_UAT
                 }
             }
             this.Cursor = Cursors.Default;
-            return;
         }
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
@@ -706,7 +680,7 @@ namespace IPS_UAT
         private void btnImport_Click(object sender, EventArgs e)
         {
             StreamReader sr;
-            string result, CurrentField;
+            string CurrentField;
             int recordcount = 0;
             sectionGrid = null;
             KAWImported = false;
@@ -980,13 +954,11 @@ namespace IPS_UAT
                                 }
                             }
 
-                            int cntlwr = 0;
                             lbl.Text = "Importing " + this.tabPage1.Text + " Fields";
                             System.Windows.Forms.Application.DoEvents();
                             foreach (ListEntry itm in list1)
                             {
                                 addRows(itm.UserName, itm.Password);
-                                cntlwr += 1;
                             }
                             lbl.Text = "Importing " + this.tabPage3.Text + " Fields";
                             System.Windows.Forms.Application.DoEvents();
@@ -1026,11 +998,9 @@ namespace IPS_UAT
                                 this.Cursor = Cursors.WaitCursor;
                                 System.Windows.Forms.Application.DoEvents();
                                 prgBar.Value = prgBar.Value + 1;
-                                result = line;
-                                if (result != "")
+                                if (line != "")
                                 {
-                                    DataTable table;
-                                    table = CsvParser.Parse(result, false);
+                                    DataTable table = CsvParser.Parse(line, false);
                                     foreach (DataRow rw in table.Rows)
                                     {
                                         CurrentField = rw[0].ToString();
@@ -1081,7 +1051,7 @@ namespace IPS_UAT
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString() + System.Environment.NewLine + (prgBar.Value - 1).ToString() + " Records Added.");
+                    MessageBox.Show(ex.Message + System.Environment.NewLine + (prgBar.Value - 1).ToString() + " Records Added.");
                 }
                 prgBar.Value = 0;
                 prgBar.Visible = false;
@@ -1095,8 +1065,7 @@ namespace IPS_UAT
         private void btnSave_Click(object sender, EventArgs e)
         {
             bool userIsPresent = false;
-            int localeID = System.Globalization.CultureInfo.CurrentCulture.LCID;
-            Globals.SetThreadLocale(localeID);
+            Globals.SetThreadLocale(System.Globalization.CultureInfo.CurrentCulture.LCID);
             StreamWriter sw;
             int[] chk = new int[6];
             this.Cursor = Cursors.WaitCursor;
@@ -1151,14 +1120,11 @@ namespace IPS_UAT
                         string entry = cell.Value.ToString().Trim();
                         if (entry != "")
                         {
-                            byte[] sbc;
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            sw.WriteLine(Encoding.Default.GetString(sbc));
+                            sw.WriteLine(cell.Value.ToString().Trim());
                             cell = dgvTwo.Rows[k].Cells[1];
                             if (cell.Value != null)
                             {
-                                sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                                sw.WriteLine(Encoding.Default.GetString(sbc));
+                                sw.WriteLine(cell.Value.ToString().Trim());
                             }
                             else
                             {
@@ -1179,14 +1145,11 @@ namespace IPS_UAT
                         {
                             userIsPresent = true;
                         }
-                        byte[] sbc;
-                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                        sw.WriteLine(Encoding.Default.GetString(sbc));
+                        sw.WriteLine(cell.Value.ToString().Trim());
                         cell = dgvOne.Rows[k].Cells[1];
                         if (cell.Value != null)
                         {
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            sw.WriteLine(Encoding.Default.GetString(sbc));
+                            sw.WriteLine(cell.Value.ToString().Trim());
                         }
                         else
                         {
@@ -1206,14 +1169,11 @@ namespace IPS_UAT
                     cell = dgvThree.Rows[k].Cells[0];
                     if (cell.Value != null)
                     {
-                        byte[] sbc;
-                        sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                        sw.WriteLine(Encoding.Default.GetString(sbc));
+                        sw.WriteLine(cell.Value.ToString().Trim());
                         cell = dgvThree.Rows[k].Cells[1];
                         if (cell.Value != null)
                         {
-                            sbc = Encoding.Default.GetBytes(cell.Value.ToString().Trim());
-                            sw.WriteLine(Encoding.Default.GetString(sbc));
+                            sw.WriteLine(cell.Value.ToString().Trim());
                         }
                         else
                         {
@@ -1299,24 +1259,13 @@ namespace IPS_UAT
         {
             try
             {
-
-                string sEXEDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"/IPS/EXE/";
-                string sKawPDFT;
-                if (string.IsNullOrEmpty(sEXEDir))
-                    sKawPDFT = Application.StartupPath + "/Kawpdft.exe";
-                else
-                    sKawPDFT = sEXEDir + "Kawpdft.exe";
-
                 if (!string.IsNullOrEmpty(IPAddress))
                 {
                     System.Net.IPAddress ipAdd;
-                    bool result = System.Net.IPAddress.TryParse(IPAddress, out ipAdd);
-                    if (result)
+                    if (System.Net.IPAddress.TryParse(IPAddress, out ipAdd))
                     {
                         KAW kaw = new KAW();
-                        List<string> lstRet = new List<string>();
-
-                        lstRet = kaw.get(ipAdd, 3);
+                        List<string> lstRet = kaw.get(ipAdd, 3);
                         if (lstRet[0] != "Cannot Connect" && lstRet[0] != "Not Found")
                         {
                             ImportFileList = lstRet;
@@ -1340,8 +1289,6 @@ namespace IPS_UAT
         {
             string sKawPDFT;
             string appPath;
-
-            string retString = "";
 
             if (isIPSPrint)
                 appPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"/IPS/IPSPrint/";
@@ -1440,7 +1387,7 @@ namespace IPS_UAT
         {
             System.Diagnostics.EventLog LogW = new System.Diagnostics.EventLog();
             LogW.Source = "Unified Accounting Tool";
-            LogW.WriteEntry(LogText, System.Diagnostics.EventLogEntryType.Error, 1, (short)2);
+            LogW.WriteEntry(LogText, System.Diagnostics.EventLogEntryType.Error, 1, 2);
         }
 
         private void dgvThree_CellValueChanged(object sender, DataGridViewCellEventArgs e)
@@ -1688,7 +1635,6 @@ namespace IPS_UAT
 
         private static Boolean LoadADSIDetails(string Query)
         {
-            int number = 0;               // Number of retreived users
             System.DirectoryServices.DirectorySearcher mSearcher = new System.DirectoryServices.DirectorySearcher(new System.DirectoryServices.DirectoryEntry());
             List<string> un = new List<string>();
             List<string> em = new List<string>();
@@ -1710,7 +1656,6 @@ namespace IPS_UAT
                 foreach (System.DirectoryServices.SearchResult resEnt in results) // For looping through results
                 {
                     mSearcher.SearchScope = System.DirectoryServices.SearchScope.Subtree;
-                    number++;
                     if (resEnt != null)
                     {
                         System.DirectoryServices.ResultPropertyCollection allProps = resEnt.Properties;
