@@ -428,81 +428,56 @@ namespace IPS_UAT
                         this.Dirty = true;
                     }
 
-                    {
-                        //Set up newly formatted checkbox columns
-                        {
-                            DataGridViewCheckBoxColumn chk;
-                            bool val;
+                    //Set up newly formatted checkbox columns
+                    DataGridViewCheckBoxColumn chk;
+                    bool val;
 
-                            chk = new DataGridViewCheckBoxColumn();
-                            chk.ValueType = typeof(bool);
-                            dgvPromptSetup.Columns.Insert(1, chk);
-                            {
-                                if (promptFlags[2].ToString() == "1")
-                                    val = true;
-                                else
-                                    val = false;
-                                dgvPromptSetup.Rows.Add(RequesterPrompt + " is a pulldown", val);
-                                {
-                                    if (promptFlags[0].ToString() == "1")
-                                        val = true;
-                                    else
-                                        val = false;
-                                    dgvPromptSetup.Rows.Add(RequesterPrompt + " is required", val);
-                                    {
-                                        if (promptFlags[3].ToString() == "1")
-                                            val = true;
-                                        else
-                                            val = false;
-                                        dgvPromptSetup.Rows.Add(Prompt + " is a pulldown", val);
-                                        {
-                                            if (promptFlags[1].ToString() == "1")
-                                                val = true;
-                                            else
-                                                val = false;
-                                            dgvPromptSetup.Rows.Add(Prompt + " is required", val);
-                                            {
-                                                if (promptFlags[5].ToString() == "1")
-                                                    val = true;
-                                                else
-                                                    val = false;
-                                                dgvPromptSetup.Rows.Add(DescriptionPrompt + " is a pulldown", val);
-                                                {
-                                                    if (promptFlags[4].ToString() == "1")
-                                                        val = true;
-                                                    else
-                                                        val = false;
-                                                    dgvPromptSetup.Rows.Add(DescriptionPrompt + " is required", val);
-                                                    {
-                                                        Globals.UseFelica = true;
+                    chk = new DataGridViewCheckBoxColumn();
+                    chk.ValueType = typeof(bool);
+                    dgvPromptSetup.Columns.Insert(1, chk);
+                    if (promptFlags[2].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(RequesterPrompt + " is a pulldown", val);
+                    if (promptFlags[0].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(RequesterPrompt + " is required", val);
+                    if (promptFlags[3].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(Prompt + " is a pulldown", val);
+                    if (promptFlags[1].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(Prompt + " is required", val);
+                    if (promptFlags[5].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(DescriptionPrompt + " is a pulldown", val);
+                    if (promptFlags[4].ToString() == "1")
+                        val = true;
+                    else
+                        val = false;
+                    dgvPromptSetup.Rows.Add(DescriptionPrompt + " is required", val);
+                    Globals.UseFelica = true;
 
-                                                        dgvAdvanced.Rows.Add("First Pulldown:", RequesterPrompt);
-                                                        {
-                                                            dgvAdvanced.Rows.Add("Second Pulldown:", Prompt);
-                                                            {
-                                                                dgvAdvanced.Rows.Add("Third Pulldown:", DescriptionPrompt);
-                                                                {
-                                                                    prgBar.Value = 0;
-                                                                    prgBar.Visible = false;
-                                                                    lbl.Visible = false;
-                                                                    this.Dirty = false;
-                                                                    this.Cursor = Cursors.Default;
+                    dgvAdvanced.Rows.Add("First Pulldown:", RequesterPrompt);
+                    dgvAdvanced.Rows.Add("Second Pulldown:", Prompt);
+                    dgvAdvanced.Rows.Add("Third Pulldown:", DescriptionPrompt);
+                    prgBar.Value = 0;
+                    prgBar.Visible = false;
+                    lbl.Visible = false;
+                    this.Dirty = false;
+                    this.Cursor = Cursors.Default;
 
-                                                                    if (Globals.AutoMode)
-                                                                        btnImport_Click("Command Line", EventArgs.Empty);
-                                                                }
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-
-                    }
+                    if (Globals.AutoMode)
+                        btnImport_Click("Command Line", EventArgs.Empty);
                 }
                 catch (Exception ex)
                 {
