@@ -1420,7 +1420,7 @@ namespace IPS_UAT
 
         private void dgvOne_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 46) //delete key
+            if (e.KeyCode == Keys.Delete)
             {
                 cell = this.dgvOne.CurrentCell;
                 cell.Value = "";
@@ -1968,9 +1968,7 @@ namespace IPS_UAT
             // 
             // TabCtrl
             // 
-            this.TabCtrl.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.TabCtrl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.TabCtrl.Controls.Add(this.tabPage1);
             this.TabCtrl.Controls.Add(this.tabPage2);
             this.TabCtrl.Controls.Add(this.tabPage3);
@@ -1986,7 +1984,7 @@ namespace IPS_UAT
             // 
             // tabPage1
             // 
-            this.tabPage1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
+            this.tabPage1.BackColor = System.Drawing.Color.FromArgb(205, 205, 205);
             this.tabPage1.Controls.Add(this.lbLDAPUserNames);
             this.tabPage1.Controls.Add(this.dgvOne);
             this.tabPage1.Location = new System.Drawing.Point(4, 22);
@@ -1998,8 +1996,7 @@ namespace IPS_UAT
             // 
             // lbLDAPUserNames
             // 
-            this.lbLDAPUserNames.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.lbLDAPUserNames.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.lbLDAPUserNames.FormattingEnabled = true;
             this.lbLDAPUserNames.Location = new System.Drawing.Point(614, 8);
             this.lbLDAPUserNames.Name = "lbLDAPUserNames";
@@ -2048,7 +2045,7 @@ namespace IPS_UAT
             // 
             // tabPage2
             // 
-            this.tabPage2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
+            this.tabPage2.BackColor = System.Drawing.Color.FromArgb(205, 205, 205);
             this.tabPage2.Controls.Add(this.dgvTwo);
             this.tabPage2.Location = new System.Drawing.Point(4, 22);
             this.tabPage2.Name = "tabPage2";
@@ -2059,10 +2056,7 @@ namespace IPS_UAT
             // 
             // dgvTwo
             // 
-            this.dgvTwo.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.dgvTwo.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.dgvTwo.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvTwo.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Column1,
@@ -2089,7 +2083,7 @@ namespace IPS_UAT
             // 
             // tabPage3
             // 
-            this.tabPage3.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
+            this.tabPage3.BackColor = System.Drawing.Color.FromArgb(205, 205, 205);
             this.tabPage3.Controls.Add(this.dgvThree);
             this.tabPage3.Location = new System.Drawing.Point(4, 22);
             this.tabPage3.Name = "tabPage3";
@@ -2100,10 +2094,7 @@ namespace IPS_UAT
             // 
             // dgvThree
             // 
-            this.dgvThree.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.dgvThree.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.dgvThree.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvThree.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Column3,
@@ -2130,7 +2121,7 @@ namespace IPS_UAT
             // 
             // tabPage4
             // 
-            this.tabPage4.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
+            this.tabPage4.BackColor = System.Drawing.Color.FromArgb(205, 205, 205);
             this.tabPage4.Controls.Add(this.dgvPromptSetup);
             this.tabPage4.Location = new System.Drawing.Point(4, 22);
             this.tabPage4.Name = "tabPage4";
@@ -2144,10 +2135,7 @@ namespace IPS_UAT
             // 
             this.dgvPromptSetup.AllowUserToAddRows = false;
             this.dgvPromptSetup.AllowUserToDeleteRows = false;
-            this.dgvPromptSetup.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.dgvPromptSetup.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.dgvPromptSetup.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvPromptSetup.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.one});
@@ -2166,7 +2154,7 @@ namespace IPS_UAT
             // 
             // tabPage5
             // 
-            this.tabPage5.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(205)))), ((int)(((byte)(205)))), ((int)(((byte)(205)))));
+            this.tabPage5.BackColor = System.Drawing.Color.FromArgb(205, 205, 205);
             this.tabPage5.Controls.Add(this.dgvAdvanced);
             this.tabPage5.Location = new System.Drawing.Point(4, 22);
             this.tabPage5.Name = "tabPage5";
@@ -2180,10 +2168,7 @@ namespace IPS_UAT
             // 
             this.dgvAdvanced.AllowUserToAddRows = false;
             this.dgvAdvanced.AllowUserToDeleteRows = false;
-            this.dgvAdvanced.Anchor = ((System.Windows.Forms.AnchorStyles)(((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.dgvAdvanced.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.dgvAdvanced.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvAdvanced.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Data,
@@ -2386,7 +2371,7 @@ namespace IPS_UAT
             // 
             this.btnExport.Anchor = ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
             this.btnExport.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-            this.btnExport.Font = new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.btnExport.Font = new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.btnExport.Image = ((System.Drawing.Image)(resources.GetObject("btnExport.Image")));
             this.btnExport.Location = new System.Drawing.Point(459, 522);
             this.btnExport.Name = "btnExport";
@@ -2411,7 +2396,7 @@ namespace IPS_UAT
             // 
             // btnReaderOn
             // 
-            this.btnReaderOn.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnReaderOn.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnReaderOn.Location = new System.Drawing.Point(16, 502);
             this.btnReaderOn.Name = "btnReaderOn";
             this.btnReaderOn.Size = new System.Drawing.Size(75, 23);
@@ -2423,7 +2408,7 @@ namespace IPS_UAT
             // 
             // btnReaderOff
             // 
-            this.btnReaderOff.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnReaderOff.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnReaderOff.Location = new System.Drawing.Point(97, 502);
             this.btnReaderOff.Name = "btnReaderOff";
             this.btnReaderOff.Size = new System.Drawing.Size(75, 23);
@@ -2445,7 +2430,7 @@ namespace IPS_UAT
             // 
             // btnLDAPAdd
             // 
-            this.btnLDAPAdd.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnLDAPAdd.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnLDAPAdd.Location = new System.Drawing.Point(248, 502);
             this.btnLDAPAdd.Name = "btnLDAPAdd";
             this.btnLDAPAdd.Size = new System.Drawing.Size(75, 23);
@@ -2503,7 +2488,7 @@ namespace IPS_UAT
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(160)))), ((int)(((byte)(154)))), ((int)(((byte)(143)))));
+            this.BackColor = System.Drawing.Color.FromArgb(160, 154, 143);
             this.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
             this.ClientSize = new System.Drawing.Size(802, 584);
             this.Controls.Add(this.btnLDAPAdd);
